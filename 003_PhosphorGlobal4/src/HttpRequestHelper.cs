@@ -121,7 +121,7 @@ namespace Phosphor.Global4 {
                     Phosphor.Global4.StringExtend.Write("<input type='hidden' name='" + key + "' value='" + this[key] + "' />");
                 }
             } else {
-                foreach (string key in FieldList) {
+                foreach (string key in fieldlist) {
                     Phosphor.Global4.StringExtend.Write("<input type='hidden' name='" + key + "' value='" + this[key] + "' />");
                 }
             }

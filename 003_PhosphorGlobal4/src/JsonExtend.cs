@@ -5,7 +5,7 @@ using System.Linq;
 using System.Web;
 
 namespace Phosphor.Global4 {
-    public class JsonExtend {
+    public static class JsonExtend {
         /// <summary>
         /// 使用','脱引号
         /// </summary>
@@ -209,7 +209,7 @@ namespace Phosphor.Global4 {
         /// 2.12	toObject;以Object格式输出，因为现在是DataTable作为一个属性值了
         /// </summary>
         /// <param name="dt"></param>
-        public static string toObject(DataTable dt, int idx) {
+        public static string toObject(this DataTable dt, int idx) {
             List<string> json = new List<string>();
             foreach (DataRow dr in dt.Rows) {
                 json.Add("\"" + dr[idx] + "\":[\"" + Join(remove(dr.ItemArray, idx)) + "\"]");
@@ -271,7 +271,7 @@ namespace Phosphor.Global4 {
         /// <summary>
         /// 2.3	toArray;整理为[]数组数组的数据
         /// </summary>
-        public static string toArray(DataTable dt, int idx) {
+        public static string toArray(this DataTable dt, int idx) {
             List<string> json = new List<string>();
             foreach (DataRow dr in dt.Rows) {
                 json.Add("[\"" + Join(remove(dr.ItemArray, idx)) + "\"]");

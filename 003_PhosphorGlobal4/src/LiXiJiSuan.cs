@@ -99,7 +99,7 @@ namespace Phosphor.Global4
                 yuehuankuan(i, this._meiciyinghuan, 0, this._meiciyinghuan, this._qishiri.AddMonths(i));
             }
             this.yuqushouyi = this._meiciyinghuan * this._qixian;
-            yuehuankuan(this._qixian, this._meiciyinghuan , this._jine+ this._meiciyinghuan, this._meiciyinghuan, this._qishiri.AddMonths(this._qixian));
+            yuehuankuan(this._qixian, this._jine + this._meiciyinghuan, this._jine, this._meiciyinghuan, this._qishiri.AddMonths(this._qixian));
         }
         /// <summary>
         /// 一次性还本付息还款模式，通过yuehuankuan回调(期数,本期还款金额，本期本金,本期利息,还款日期)
@@ -107,7 +107,7 @@ namespace Phosphor.Global4
         public void yicibenxi()
         {
             this.yuqushouyi = this._meiciyinghuan = this._lilv * this._jine * this._qixian;
-            yuehuankuan(1, this._meiciyinghuan, this._jine, this._meiciyinghuan - _jine, this._qishiri.AddMonths(this._qixian));
+            yuehuankuan(1, this._jine + this._meiciyinghuan, this._jine, this._meiciyinghuan, this._qishiri.AddMonths(this._qixian));
         }
     }
 }

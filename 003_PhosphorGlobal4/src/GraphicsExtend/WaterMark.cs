@@ -97,4 +97,21 @@ namespace Phosphor.Global4.GraphicsExtend
         }
         #endregion
     }
+
+    /// <summary>
+    /// 水印模式
+    /// </summary>
+    public enum WatermarkMode
+    {
+        text,
+        image
+    }
+
+    /// <summary>
+    /// 水印位置
+    /// </summary>
+    public enum WaterMarkPosition
+    {
+        RightBottom
+    }
 }

@@ -86,5 +86,13 @@ namespace Phosphor.Global4.GraphicsExtend {
         }
     }
 
-    
+    /// <summary>
+    /// 缩放模式
+    /// </summary>
+    public enum ZoomMode {
+        MaxScaleFactor, //最大比例
+        MinScaleFactor, //最小比例
+        Width,          //根据宽度
+        Height          //根据高度
+    }
 }
