@@ -191,6 +191,7 @@ namespace Phosphor.Dal4
             }
             catch (Exception e)
             {
+                conn.Close();
                 throw new Exception(this.sql + "," + e.Message);
             }
         }
@@ -223,6 +224,7 @@ namespace Phosphor.Dal4
             }
             catch (Exception e)
             {
+                conn.Close();
                 throw new Exception(sql + "," + e.Message);
             }
             return this;
@@ -257,6 +259,7 @@ namespace Phosphor.Dal4
             }
             catch (Exception e)
             {
+                conn.Close();
                 throw new Exception(sql + "," + e.Message);
             }
         }

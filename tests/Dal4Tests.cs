@@ -1,0 +1,61 @@
+using System;
+using System.Data;
+using System.IO;
+using Phosphor.Dal4;
+using Xunit;
+
+public class Dal4Tests
+{
+    private static SqlLiteHelper Log(string dir)
+    {
+        return new SqlLiteHelper(Path.Combine(dir, "log.db"), "secret", "log");
+    }
+
+    [Fact]
+    public void D1_SqlHelper_on_SQLite_dates_column_values_and_errors()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "dal4-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        SqlLiteHelper log = Log(dir);
+        log.createDataBase();
+        log.createTable().tableField("id integer primary key", "n integer", "date integer", "time integer").submit();
+        log.keyvalue("n", 1);
+        log.adddt(86400UL + 3661).append().submit();
+        Assert.True(log.select().where("id=1").get_first_rows());
+        DateTime dt = new DateTime(1970, 1, 2, 1, 1, 1, DateTimeKind.Utc).ToLocalTime();
+        Assert.Equal(dt.ToString("yyyyMMdd") + "|" + dt.ToString("HHmmss").TrimStart('0'), log["date"] + "|" + log["time"]);
+
+        log = Log(dir);
+        log.columnvalue("n", "n+41").update().where("id=1").submit();
+        Assert.Equal("42", Log(dir).select("n").get_first_cell());
+        Assert.Contains("\"1\":[\"42\"", Log(dir).select("id, n").query().toJson());
+
+        Exception e = Assert.Throws<Exception>(() => Log(dir).select("nothing").query());
+        Assert.StartsWith("select nothing from log,", e.Message);
+        log = Log(dir);
+        e = Assert.Throws<Exception>(() => log.delete().where("nothing=1").submit());
+        Assert.StartsWith("delete from log where nothing=1,", e.Message);
+        Assert.Throws<Exception>(() => new SqlLiteHelper(Path.Combine(dir, "log.db"), "wrong", "log").select().query());
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void D2_DataTableHelper_runs_the_calls_on_a_DataTable()
+    {
+        DataTableHelper helper = new DataTableHelper("memo");
+        helper.Table.Columns.Add("id", typeof(int));
+        helper.Table.Columns.Add("name");
+        for (int i = 1; i <= 3; i++)
+        {
+            helper.keyvalue("id", i.ToString()).keyvalue("name", "n" + i);
+            helper.append().submit();
+        }
+        Assert.True(helper.where("id=2").get_first_rows());
+        helper.keyvalue("name", "changed");
+        helper.update().where("id=2").submit();
+        Assert.Equal("{'data':{\"1\":[\"n1\"],\"2\":[\"changed\"]}", helper.where("id<3").query().toJson().Substring(0, 36));
+        Assert.Equal(2, helper.resultcount);
+        Assert.True(helper.select("name").where("id=3").get_first_rows());
+        Assert.Equal("n3", helper["name"]);
+    }
+}
