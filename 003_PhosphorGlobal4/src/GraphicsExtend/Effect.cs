@@ -234,8 +234,6 @@ namespace Phosphor.Global4.GraphicsExtend {
         public Effect Illumination() {
             //创建Graphic对象
             Graphics MyGraphic = Graphics.FromImage(OriginalImage);
-            //清除背景
-            MyGraphic.Clear(Color.White);
             //Bitmap对象
             Bitmap bitmap = new Bitmap(_original, _original.Width, _original.Height);
             Bitmap target = bitmap.Clone(new RectangleF(0, 0, _width, _height), System.Drawing.Imaging.PixelFormat.Undefined);
@@ -279,7 +277,7 @@ namespace Phosphor.Global4.GraphicsExtend {
         /// <param name="direction">方向</param>
         /// <returns></returns>
         public Effect Shutters(ShuttersDirection direction) {
-            Graphics g = Graphics.FromImage(OriginalImage);
+            Graphics g = Graphics.FromImage(_target);
             g.Clear(Color.Gray);
             int lW = 0, lH = 0;
             Point[] p = new Point[1];
@@ -343,7 +341,7 @@ namespace Phosphor.Global4.GraphicsExtend {
             //切片长度
             int mW = _original.Width / 50;
             int mH = _original.Height / 50;
-            Graphics graphic = Graphics.FromImage(_original);
+            Graphics graphic = Graphics.FromImage(_target);
             graphic.Clear(Color.Gray);
             //计算Point[]
             Point[] p = new Point[2500];
@@ -353,7 +351,7 @@ namespace Phosphor.Global4.GraphicsExtend {
                     p[i * 50 + j].Y = j * mH;
                 }
             }
-            Bitmap target = new Bitmap(_original.Width, _original.Height);
+            Bitmap target = _target;
             for (int i = 0; i < 10000; i++) {
                 Random rnd = new Random();
                 int k = rnd.Next(2500);
@@ -447,11 +445,11 @@ namespace Phosphor.Global4.GraphicsExtend {
         /// </summary>
         public Effect Alpha(float value) {
             Graphics g = Graphics.FromImage(_original);
-            // Clearing to transparent first keeps the old pixels from showing through the faded
-            // copy.
-            g.Clear(Color.Transparent);
             RectangleF rect = new RectangleF(0, 0, _width, _height);
             Bitmap bitmap = _original.Clone(rect, System.Drawing.Imaging.PixelFormat.Undefined);
+            // Clearing to transparent after the copy keeps the old pixels from showing through the
+            // faded copy.
+            g.Clear(Color.Transparent);
 
             // Only the alpha row is scaled: value 0.5 halves every pixel's opacity, 1 leaves it
             // unchanged.

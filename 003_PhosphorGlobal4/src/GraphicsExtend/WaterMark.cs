@@ -67,12 +67,12 @@ namespace Phosphor.Global4.GraphicsExtend
                     // therefore be exactly six hex digits.
                     Brush brush = new SolidBrush(Color.FromArgb(Convert.ToInt32(Convert.ToString(_alpha, 16) + _textColor, 16)));
                     var sizeF = graphics.MeasureString(text, font);
-                    // Each pass lowers _filesize by one and re-measures, until the text fits
+                    // Each pass lowers _fontSize by one and re-measures, until the text fits
                     // within _width.
                     while (sizeF.Width > (float)_width)
                     {
-                        _filesize--;
-                        font = new Font(_fontFamily, (float)_filesize);
+                        _fontSize--;
+                        font = new Font(_fontFamily, _fontSize);
                         sizeF = graphics.MeasureString(text, font);
                     }
                     // The text's bottom-right corner meets the image's. For example, 120x20 text
