@@ -34,7 +34,7 @@ namespace Phosphor.Global4 {
         /// 单引号转义，用于JavaScript单引号字符串
         /// </summary>
         public static string ReplaceSingleQuotes(string matter) {
-            return matter.Replace("\\", "\\\\").Replace("'", "\\'");
+            return matter.Replace("'", "\\'");
         }
 
         /// <summary>
