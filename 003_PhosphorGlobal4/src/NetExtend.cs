@@ -68,7 +68,6 @@ namespace Phosphor.Global4 {
                 SmtpClient sc = new SmtpClient(smtpHost);
 
                 sc.DeliveryMethod = SmtpDeliveryMethod.Network;
-                sc.UseDefaultCredentials = true;
                 sc.Credentials = new NetworkCredential(this.HostAccount, this.HostPwd);
                 if (Async) {
                     sc.SendCompleted += new SendCompletedEventHandler(sc_SendCompleted);
