@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
+using System.Net.NetworkInformation;
 using Phosphor.Global4;
 using Xunit;
 
@@ -74,5 +76,24 @@ public class GlobalTests
         Assert.Equal(3232235777u, IpSwitch.convert("192.168.1.1"));
         Assert.Equal("192.168.1.1", IpSwitch.convert(3232235777u));
         Assert.Equal("10.0.0.255", IpSwitch.convert(167772415L));
+    }
+
+    private static readonly NetworkInterface[] up = NetworkInterface.GetAllNetworkInterfaces()
+        .Where(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback && n.GetIPProperties().UnicastAddresses.Count > 0).ToArray();
+
+    [Fact]
+    public void GetHardWareID_gives_this_machines_fingerprint()
+    {
+        string id = GetHardWareID.regencrypt();
+        Assert.Matches("^[0-9a-f]{32}$", id);
+        Assert.Equal(id, GetHardWareID.regencrypt());
+        if (up.Any(n => n.GetPhysicalAddress().GetAddressBytes().Any(b => b != 0)))
+            Assert.NotEqual(Encrypt.Md532(""), id);
+    }
+
+    [Fact]
+    public void NetExtend_isconn_sees_this_machines_interfaces()
+    {
+        Assert.Equal(up.Length > 0, NetExtend.isconn());
     }
 }
