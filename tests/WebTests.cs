@@ -112,11 +112,11 @@ public class WebTests
         string[] cookies = { "Cookie: c1=v%201; c2=two" };
         Assert.Equal("c1=v 1;c2=two;|", TestWebHost.Run("", null, cookies, () => Fields(new HttpRequestHelper().cookie())));
         Assert.Equal("c2=two;none=;|", TestWebHost.Run("", null, cookies, () => Fields(new HttpRequestHelper().cookie("c2", "none"))));
-        Assert.Equal("x=1;y=2;/2/1|", TestWebHost.Run("", null, none, () =>
+        Assert.Equal("x=1;y=2;/y=2;/2/1|", TestWebHost.Run("", null, none, () =>
         {
             Session.Set("x", "1");
             SessionHelper.Set("y", "2");
-            return Fields(new HttpRequestHelper().session()) + "/" + Session.Get("y") + "/" + SessionHelper.Get("x") + SessionHelper.Get("none");
+            return Fields(new HttpRequestHelper().session()) + "/" + Fields(new HttpRequestHelper().session("y")) + "/" + Session.Get("y") + "/" + SessionHelper.Get("x") + SessionHelper.Get("none");
         }));
         Assert.Equal("|<input type='hidden' name='a' value='1' /><input type='hidden' name='b' value='2' /><input type='hidden' name='b' value='2' />",
             TestWebHost.Run("a=1&b=2", null, none, () =>
