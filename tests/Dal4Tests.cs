@@ -35,7 +35,23 @@ public class Dal4Tests
         log = Log(dir);
         e = Assert.Throws<Exception>(() => log.delete().where("nothing=1").submit());
         Assert.StartsWith("delete from log where nothing=1,", e.Message);
+        e = Assert.Throws<Exception>(() => Log(dir).submit("insert into nosuch values(1)"));
+        Assert.StartsWith("insert into nosuch values(1),", e.Message);
         Assert.Throws<Exception>(() => new SqlLiteHelper(Path.Combine(dir, "log.db"), "wrong", "log").select().query());
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void D1_alterTable_adds_each_column_on_SQLite()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "dal4-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        Log(dir).createTable().tableField("id integer primary key").submit();
+        Log(dir).alterTable().tableField("note text", "price decimal(10,2)").submit();
+        SqlLiteHelper log = Log(dir);
+        log.keyvalue("id", 1).keyvalue("note", "n").keyvalue("price", 2.5);
+        log.append().submit();
+        Assert.Equal("n|2.5", Log(dir).get_first_cell("select note || '|' || price from log"));
         Directory.Delete(dir, true);
     }
 
@@ -57,5 +73,22 @@ public class Dal4Tests
         Assert.Equal(2, helper.resultcount);
         Assert.True(helper.select("name").where("id=3").get_first_rows());
         Assert.Equal("n3", helper["name"]);
+    }
+
+    [Fact]
+    public void D2_DataTableHelper_deletes_the_matching_rows_and_select_clears_the_filter()
+    {
+        DataTableHelper helper = new DataTableHelper("memo");
+        helper.Table.Columns.Add("id", typeof(int));
+        for (int i = 1; i <= 4; i++)
+        {
+            helper.keyvalue("id", i.ToString());
+            helper.append().submit();
+        }
+        helper.keyvalue("id", "2");
+        helper.update().where("id=2").submit();
+        helper.delete().where("id=4").submit();
+        Assert.Equal(3, helper.select().query().resultcount);
+        Assert.False(helper.where("id=4").get_first_rows());
     }
 }

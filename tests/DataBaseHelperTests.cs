@@ -168,12 +168,12 @@ public class DataBaseHelperTests
     {
         UpdateConfig config = new UpdateConfig();
         config.createDataBase();
+        try { config.dropTable().submit(); } catch { }
         config.createTable().submit();
-        config.delete().submit();
-        config.keyvalue("item", "version").keyvalue("value1", "1.2").keyvalue("value2", "x").keyvalue("value3", "y").keyvalue("summary", "notes");
+        config.keyvalue("item", "version").keyvalue("value1", "1.10").keyvalue("value2", "007").keyvalue("value3", "y").keyvalue("summary", "notes");
         config.append().submit();
         config = new UpdateConfig();
         Assert.True(config.select().where("item='version'").get_first_rows());
-        Assert.Equal("1.2|x|y|notes", config["value1"] + "|" + config["value2"] + "|" + config["value3"] + "|" + config["summary"]);
+        Assert.Equal("1.10|007|y|notes", config["value1"] + "|" + config["value2"] + "|" + config["value3"] + "|" + config["summary"]);
     }
 }

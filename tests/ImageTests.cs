@@ -59,6 +59,12 @@ public class ImageTests
         string zoomcut = ExtendBase.ZoomCut(path, 200, 200, 100, 0, 100, 100, 10, 10, Path.Combine(dir, "zc.jpg"));
         Assert.Equal(new Size(10, 10), ExtendBase.GetWidthHeight(zoomcut));
         Assert.Equal(ImageFormat.Jpeg.Guid, Image.FromFile(zoomcut).RawFormat.Guid);
+        using (Bitmap crop = new Bitmap(ExtendBase.ZoomCut(path, 0, 0, 40, 0, 20, 20, 20, 20, Path.Combine(dir, "crop.png"))))
+        {
+            Assert.Equal(new Size(20, 20), crop.Size);
+            Same(red, crop.GetPixel(5, 10));
+            Same(green, crop.GetPixel(15, 10));
+        }
         Assert.Equal(0xC80A32, ExtendBase.GetColorValue(path, 10, 10));
         Assert.Equal(".png", ExtendBase.AllowFileType(path));
         Assert.Throws<Exception>(() => ExtendBase.AllowFileType("a.gif"));

@@ -85,7 +85,7 @@ public class WebTests
     [Fact]
     public void request_reads_form_and_query_and_strips_script()
     {
-        Assert.Equal("f=3;a=1;b=2;|", TestWebHost.Run("a=1&b=<script>x</script>2&action=search", "f=3", none, () => Fields(new HttpRequestHelper().request())));
+        Assert.Equal("f=3;a=1;b=2;page_param=;|", TestWebHost.Run("a=1&b=<script>x</script>2&action=search&page_param=3", "f=3", none, () => Fields(new HttpRequestHelper().request())));
         Assert.Equal("a=1;|", TestWebHost.Run("a=1&b=2", null, none, () => Fields(new HttpRequestHelper().request("a"))));
     }
 
@@ -132,12 +132,13 @@ public class WebTests
     public void JavaScript_writes_its_scripts_and_useraddress_reads_the_client()
     {
         string script = "<script type=\"text/javascript\">";
-        Assert.Equal("167838211|" + script + "alert('it\\'s\\nok')</script>" + script + "location.href='/x'</script>" + script + "window.close();</script>"
+        Assert.Equal("167838211|" + script + "alert('it\\'s\\nok')</script>" + script + @"alert('C:\\new\\table\\')</script>" + script + "location.href='/x'</script>" + script + "window.close();</script>"
             + script + "if(SexyLightbox) { SexyLightbox.close(); }</script>" + script + "if(parent.SexyLightbox) { parent.SexyLightbox.close(); }</script>"
             + script + "window.returnValue=true</script>" + script + "window.returnValue={}</script>" + script + "history.back(-1);</script>",
             TestWebHost.Run("", null, none, () =>
             {
                 JavaScript.alert("it's\nok");
+                JavaScript.alert(@"C:\new\table\");
                 JavaScript.location("/x");
                 JavaScript.close();
                 JavaScript.lightboxclose();

@@ -15,7 +15,7 @@ namespace DataBaseHelper
         public override SqlHelper createTable()
         {
             // Rows are keyed by item, with up to three values and a free-text summary each.
-            base.createTable().tableField("item", "value1 string", "value2 string", "value3 string", "summary text");
+            base.createTable().tableField("item", "value1 text", "value2 text", "value3 text", "summary text");
             return this;
         }
     }

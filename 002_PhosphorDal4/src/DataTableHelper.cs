@@ -53,6 +53,20 @@ namespace Phosphor.Dal4
             actiondelegate = new eventdelegate(update_action);
             return this;
         }
+        private void delete_action()
+        {
+            DataRow[] drs = Table.Select(sql);
+
+            foreach (DataRow dr in drs)
+            {
+                Table.Rows.Remove(dr);
+            }
+        }
+        public override SqlHelper delete()
+        {
+            actiondelegate = new eventdelegate(delete_action);
+            return this;
+        }
         public override SqlHelper where(String where)
         {
             sql = where;
@@ -68,6 +82,7 @@ namespace Phosphor.Dal4
         }
         public override SqlHelper select(String field)
         {
+            sql = null;
             return this;
         }
         public override SqlHelper query()

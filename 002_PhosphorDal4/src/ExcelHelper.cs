@@ -11,7 +11,7 @@ namespace Phosphor.Dal4
             connstr = "Provider=Microsoft.Jet.OLEDB.4.0;Extended Properties=Excel 8.0;data source=" + path;
             if (path.LastIndexOf(".xlsx") > 0)
             {
-                connstr = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + path + ";Extended Properties=Excel 14.0;HDR=YES";
+                connstr = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + path + ";Extended Properties=\"Excel 14.0;HDR=YES\"";
             }
             conn = new OleDbConnection(connstr);
             da = new OleDbDataAdapter();

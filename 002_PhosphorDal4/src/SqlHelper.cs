@@ -192,7 +192,7 @@ namespace Phosphor.Dal4
             catch (Exception e)
             {
                 conn.Close();
-                throw new Exception(this.sql + "," + e.Message);
+                throw new Exception(sql + "," + e.Message);
             }
         }
         //释放资源

@@ -1,5 +1,6 @@
 using System;
 using System.Data.SQLite;
+using System.Text.RegularExpressions;
 
 namespace Phosphor.Dal4
 {
@@ -114,6 +115,20 @@ namespace Phosphor.Dal4
             }
             set_page_param();
             return this;
+        }
+        //SQLite的alter table每句只加一列
+        public override void submit(String sql)
+        {
+            Match m = Regex.Match(sql, @"^alter table (\S+)\((.+)\)$");
+            if (!m.Success)
+            {
+                base.submit(sql);
+                return;
+            }
+            foreach (String field in Regex.Split(m.Groups[2].Value, @",(?![^(]*\))"))
+            {
+                base.submit("alter table " + m.Groups[1].Value + " add column " + field);
+            }
         }
         public override Boolean get_around_desc(String sortkey)
         {

@@ -40,10 +40,10 @@ namespace Phosphor.Global4 {
             if (dict.ContainsKey("sign") && this["sign"] != Encrypt.md5sign(this.dict, secretkey)) {
                 throw new Exception("签名验证失败！");
             }
-            remove("action");
             if (this["action"] == "search") {//如果是搜索功能，默认设置page_param为空，采用第一页搜索
                 keyvalue("page_param", "");
             }
+            remove("action");
             return this;
         }
 

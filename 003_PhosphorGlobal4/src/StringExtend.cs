@@ -38,10 +38,10 @@ namespace Phosphor.Global4 {
         }
 
         /// <summary>
-        /// 换行转义，用于JavaScript字符串
+        /// 反斜杠与换行转义，用于JavaScript字符串
         /// </summary>
         public static string ReplaceNewLine(string matter) {
-            return matter.Replace("\r", "\\r").Replace("\n", "\\n");
+            return matter.Replace("\\", "\\\\").Replace("\r", "\\r").Replace("\n", "\\n");
         }
 
         /// <summary>

@@ -145,7 +145,8 @@ namespace Phosphor.Global4.GraphicsExtend {
         public static string ZoomCut(String FilePath, int ZoomWidth, int ZoomHeight, int OffsetX, int OffsetY, int CutWidth, int CutHeight, int Width, int Height, string SavePath) {
             // The crop offsets apply to the zoomed image, not the file's own pixels. Cut.ExeCute
             // disposes the zoomed image, and FileSave disposes the crop.
-            return FileSave(Cut.ExeCute(Zoom.ExeCute(Image.FromFile(FilePath), ZoomWidth, ZoomHeight), OffsetX, OffsetY, CutWidth, CutHeight, Width, Height), FilePath, SavePath);
+            Image im = Image.FromFile(FilePath);
+            return FileSave(Cut.ExeCute(Zoom.ExeCute(im, ZoomWidth == 0 ? im.Width : ZoomWidth, ZoomHeight == 0 ? im.Height : ZoomHeight), OffsetX, OffsetY, CutWidth, CutHeight, Width, Height), FilePath, SavePath);
         }
         /// <summary>
         /// 获取指定像素RGB参数值
