@@ -1,8 +1,30 @@
 using System;
 using System.Data;
+using System.Data.SQLite;
 using System.IO;
+using System.Text.RegularExpressions;
 using Phosphor.Dal4;
 using Xunit;
+
+// SqlHelper's own paging writes "select top n" (as for Excel); this helper runs it on SQLite as "limit n".
+public class TopHelper : SqlHelper
+{
+    public TopHelper(string path) : base("t")
+    {
+        conn = new SQLiteConnection();
+        connstr = conn.ConnectionString = "Data Source=" + path;
+        da = new SQLiteDataAdapter();
+        cmd = new SQLiteCommand();
+    }
+    public override SqlHelper query()
+    {
+        return query(Regex.Replace(sql, @"^select top (\d+)(.*)$", "select$2 limit $1"));
+    }
+    public override SqlHelper createDataBase()
+    {
+        return this;
+    }
+}
 
 public class Dal4Tests
 {
@@ -38,6 +60,19 @@ public class Dal4Tests
         e = Assert.Throws<Exception>(() => Log(dir).submit("insert into nosuch values(1)"));
         Assert.StartsWith("insert into nosuch values(1),", e.Message);
         Assert.Throws<Exception>(() => new SqlLiteHelper(Path.Combine(dir, "log.db"), "wrong", "log").select().query());
+
+        SqlLiteHelper codes = new SqlLiteHelper(Path.Combine(dir, "log.db"), "secret", "codes");
+        codes.createTable().tableField("code text primary key").submit();
+        foreach (string code in new[] { "a1", "b2", "c3" })
+        {
+            codes.keyvalue("code", code);
+            codes.append().submit();
+        }
+        codes.prikey = "code";
+        Assert.True(codes.select().get_next_rows("a1"));
+        Assert.Equal("b2", codes["code"]);
+        Assert.True(codes.select().get_prev_rows("c3"));
+        Assert.Equal("b2", codes["code"]);
         Directory.Delete(dir, true);
     }
 
@@ -53,6 +88,27 @@ public class Dal4Tests
         log.append().submit();
         Assert.Equal("n|2.5", Log(dir).get_first_cell("select note || '|' || price from log"));
         Directory.Delete(dir, true);
+    }
+
+    private static string Page(string db, int curpage, string page_param)
+    {
+        TopHelper page = new TopHelper(db);
+        page.keyvalue("curpage", curpage).keyvalue("page_param", page_param);
+        page.select().get_page_desc("id", 3);
+        string ids = "";
+        foreach (DataRow dr in page.datatable.Rows) ids += dr["id"] + ",";
+        return ids + page.page_param;
+    }
+
+    [Fact]
+    public void D1_top_paging_jumps_over_pages()
+    {
+        string db = Path.GetTempFileName();
+        new TopHelper(db).submit("create table t(id integer primary key)");
+        for (int i = 1; i <= 10; i++) new TopHelper(db).submit("insert into t values(" + i + ")");
+        Assert.Equal("4,3,2,2_4_3", Page(db, 3, "8_10_1"));
+        Assert.Equal("7,6,5,5_7_2", Page(db, 2, "1_1_4"));
+        File.Delete(db);
     }
 
     [Fact]

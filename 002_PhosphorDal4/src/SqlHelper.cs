@@ -316,7 +316,7 @@ namespace Phosphor.Dal4
         {
             get_total_rows();
             get_page_param();
-            sql = Regex.Replace(sql, "^select", "select top " + pagesize);
+            sql = Regex.Replace(sql, "^select", "select top " + (offset == 0 ? pagesize : Math.Abs(offset)));
             if (pagemax == 0 && pagemin == 0 && offset == 0)
             {
                 sql += " order by " + sortkey + " desc";
@@ -335,7 +335,14 @@ namespace Phosphor.Dal4
                 where_replace(sortkey + ">" + pagemax);
                 sql += " order by " + sortkey + " asc";
             }
-            query().data_table_sort(sortkey + " desc");
+            query();
+            //top取到目标页为止，去掉前面跳过的页
+            for (int i = Math.Abs(offset) - pagesize; i > 0 && datatable.Rows.Count > 0; i--)
+            {
+                datatable.Rows.RemoveAt(0);
+            }
+            resultcount = datatable.Rows.Count;
+            data_table_sort(sortkey + " desc");
             if (resultcount > 0)
             {
                 pagemax = System.Convert.ToInt64(datatable.Rows[0][sortkey]);
@@ -386,7 +393,7 @@ namespace Phosphor.Dal4
             {
                 condition = " and " + condition;
             }
-            return where(prikey + "=(select max(" + prikey + ") from " + tablename + " where " + prikey + "<" + id + condition + ")").query().for_in_rows();
+            return get_around_rows(prikey + "=(select max(" + prikey + ") from " + tablename + " where " + prikey + "<@id" + condition + ")", id);
         }
         //返回一个后一条数据
         public Boolean get_next_rows(String id)
@@ -399,7 +406,23 @@ namespace Phosphor.Dal4
             {
                 condition = " and " + condition;
             }
-            return where(prikey + "=(select min(" + prikey + ") from " + tablename + " where " + prikey + ">" + id + condition + ")").query().for_in_rows();
+            return get_around_rows(prikey + "=(select min(" + prikey + ") from " + tablename + " where " + prikey + ">@id" + condition + ")", id);
+        }
+        //id作为参数传给前后一条数据的查询
+        private Boolean get_around_rows(String where, String id)
+        {
+            DbParameter param = cmd.CreateParameter();
+            param.ParameterName = "@id";
+            param.Value = id;
+            cmd.Parameters.Add(param);
+            try
+            {
+                return this.where(where).query().for_in_rows();
+            }
+            finally
+            {
+                cmd.Parameters.Remove(param);
+            }
         }
         public virtual Boolean get_around_desc(String sortkey)
         {
@@ -430,7 +453,7 @@ namespace Phosphor.Dal4
                 }
                 if (curpage >= totalpage)
                 {
-                    curpage = totalpage;
+                    curpage = Math.Max(totalpage, 1);
                 }
             }
             if (!String.IsNullOrEmpty(this["page_param"]))
