@@ -14,12 +14,14 @@ public class GlobalTests
         DataTable dt = new DataTable();
         dt.Columns.Add("id", typeof(int));
         dt.Columns.Add("title");
-        dt.Rows.Add(1, "a\"b");
+        dt.Rows.Add(1, "a\"b\\");
         dt.Rows.Add(2, "c");
         Assert.Equal("\"x\",\"y\"", JsonExtend.toString(new object[] { "x", "y" }));
-        Assert.Equal("{\"1\":[\"a&#34;b\"],\"2\":[\"c\"]}", dt.toObject(0));
-        Assert.Equal("[[\"a&#34;b\"],[\"c\"]]", dt.toArray(0));
-        Assert.Equal("[{\"id\":\"1\",\"title\":\"a\"b\"},{\"id\":\"2\",\"title\":\"c\"}]", JsonExtend.toKeyValue(dt));
+        Assert.Equal("{\"1\":[\"a&#34;b\\\\\"],\"2\":[\"c\"]}", dt.toObject(0));
+        Assert.Equal("[[\"a&#34;b\\\\\"],[\"c\"]]", dt.toArray(0));
+        Assert.Equal("[{\"id\":\"1\",\"title\":\"a&#34;b\\\\\"},{\"id\":\"2\",\"title\":\"c\"}]", JsonExtend.toKeyValue(dt));
+        Assert.Equal("{\"1\":\"a&#34;b\\\\\",\"2\":\"c\"}", JsonExtend.toObject(dt, 0, 1));
+        Assert.Equal("{\"k\":\"v&#34;\"}", JsonExtend.toKeyValue(new Dictionary<string, object> { { "k", "v\"" } }));
         Assert.Equal("{\"id\":\"2\",\"title\":\"c\"}", JsonExtend.toKeyValue(dt, 1));
         Assert.Equal("{}", JsonExtend.toKeyValue(dt, 2));
         Assert.Equal("[\"2\",\"c\"]", JsonExtend.toArrayRow(dt, 1));

@@ -137,6 +137,8 @@ public class ImageTests
             blue.Save(stamp, ImageFormat.Png);
         }
         Same(Color.Blue, ((Bitmap)mark.Draw(stamp, WatermarkMode.image)).GetPixel(95, 95));
+        mark.WatermarkOffset = new Point(-50, -50);
+        Same(Color.Blue, ((Bitmap)mark.Draw(stamp, WatermarkMode.image)).GetPixel(45, 45));
         new WaterMark(path).Draw(stamp, WatermarkMode.image);
         using (Bitmap saved = new Bitmap(path))
         {
@@ -154,6 +156,7 @@ public class ImageTests
         exif.GetExif();
         Assert.Equal("PhosphorCam\0", exif.EquipMake);
         Assert.Equal("Model 7\0", exif.EquipModel);
+        Assert.Equal("0th Row in Right, 0th Column in top", exif.Orientation);
         Assert.Null(exif.ShotDataTime);
     }
 }

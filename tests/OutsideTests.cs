@@ -29,6 +29,9 @@ public class OutsideTests
         sms.keyvalue("uid", "demo").keyvalue("pwd", "demo-pwd").keyvalue("mobile", "13800000001").keyvalue("content", text);
         Assert.Equal("1", sms.Send());
         Assert.Equal("c123\tdemo\t13800000001\t" + text, LastSms());
+        sms.keyvalue("content", text + "2");
+        Assert.Equal("1", sms.Send());
+        Assert.Equal("c123\tdemo\t13800000001\t" + text + "2", LastSms());
         Assert.Equal("1", new SmsExtend(null).HttpC123Com("demo", "demo-pwd", "13800000002", text));
         Assert.Equal("c123\tdemo\t13800000002\t" + text, LastSms());
         Assert.Equal("1", new SmsExtend(null).Mb345Com("demo", "demo-pwd", "13800000003", text));
@@ -78,7 +81,8 @@ public class OutsideTests
         int before = Directory.GetFiles(folder).Length;
         string subject = "Report " + Guid.NewGuid().ToString("N");
         new MailExtend("a@example.org", "b@example.org", subject, "Body text") { Signature = "Sig", smtpHost = "127.0.0.1" }.Send();
-        new MailExtend("", "b@example.org", subject, "none") { smtpHost = "127.0.0.1" }.Send();
+        Exception e = Assert.Throws<Exception>(() => new MailExtend("", "b@example.org", subject, "none") { smtpHost = "127.0.0.1" }.Send());
+        Assert.Equal("邮件发送失败！发件人地址不能为空！", e.Message);
         string[] mails = Directory.GetFiles(folder).OrderBy(f => f).ToArray();
         Assert.Equal(before + 1, mails.Length);
         string mail = File.ReadAllText(mails.Last());

@@ -20,7 +20,7 @@ public class TestRequest : SimpleWorkerRequest
     }
 
     public override string GetHttpVerbName() { return body == null ? "GET" : "POST"; }
-    public override string GetRemoteAddress() { return "10.1.2.3"; }
+    public override string GetRemoteAddress() { return Array.Exists(headers, h => h == "Remote: ::1") ? "::1" : "10.1.2.3"; }
     public override byte[] GetPreloadedEntityBody() { return body == null ? null : Encoding.UTF8.GetBytes(body); }
     public override bool IsEntireEntityBodyIsPreloaded() { return true; }
 
@@ -104,6 +104,7 @@ public class WebTests
         string query = "b=2&a=1&sign=" + client.sign();
         Assert.Equal("b=2;a=1;sign=" + client.sign() + ";|", TestWebHost.Run(query, null, outside, () => Fields(new HttpRequestHelper { secretkey = "k", sourceverify = "example.org" }.request())));
         Assert.Equal("error:签名验证失败！", TestWebHost.Run(query.Replace("a=1", "a=9"), null, none, () => Fields(new HttpRequestHelper { secretkey = "k" }.request())));
+        Assert.Equal("error:签名验证失败！", TestWebHost.Run("a=1&sign=bad", null, outside, () => Fields(new HttpRequestHelper { secretkey = "k", sourceverify = "example.org" }.request("a"))));
     }
 
     [Fact]
@@ -116,10 +117,10 @@ public class WebTests
         {
             Session.Set("x", "1");
             SessionHelper.Set("y", "2");
-            return Fields(new HttpRequestHelper().session()) + "/" + Fields(new HttpRequestHelper().session("y")) + "/" + Session.Get("y") + "/" + SessionHelper.Get("x") + SessionHelper.Get("none");
+            return Fields(new HttpRequestHelper().session()) + "/" + Fields(new HttpRequestHelper().session("y")) + "/" + Session.Get("y") + "/" + SessionHelper.Get("x") + SessionHelper.Get("none") + Session.Get("none");
         }));
-        Assert.Equal("|<input type='hidden' name='a' value='1' /><input type='hidden' name='b' value='2' /><input type='hidden' name='b' value='2' />",
-            TestWebHost.Run("a=1&b=2", null, none, () =>
+        Assert.Equal("|<input type='hidden' name='a' value='1' /><input type='hidden' name='b' value='2&#39;' /><input type='hidden' name='b' value='2&#39;' />",
+            TestWebHost.Run("a=1&b=2%27", null, none, () =>
             {
                 HttpRequestHelper helper = new HttpRequestHelper().request();
                 helper.createhiddeninput();
@@ -148,5 +149,6 @@ public class WebTests
                 JavaScript.back();
                 return IpSwitch.useraddress().ToString();
             }));
+        Assert.Equal("2130706433|", TestWebHost.Run("", null, new[] { "Remote: ::1" }, () => IpSwitch.useraddress().ToString()));
     }
 }

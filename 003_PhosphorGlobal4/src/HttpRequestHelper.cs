@@ -21,8 +21,8 @@ namespace Phosphor.Global4 {
         /// <param name="keys">获取一个或多个值</param>
         public virtual HttpRequestHelper request(params string[] keys) {
             HttpRequest req = HttpContext.Current.Request;
-            if (string.IsNullOrEmpty(req["sign"]) && !string.IsNullOrEmpty(sourceverify) && !issourcehost(req.UrlReferrer.Host)) {
-                throw new Exception("来源认证失败！" + req.UrlReferrer.Host);
+            if (string.IsNullOrEmpty(req["sign"]) && !string.IsNullOrEmpty(sourceverify) && (req.UrlReferrer == null || !issourcehost(req.UrlReferrer.Host))) {
+                throw new Exception("来源认证失败！" + (req.UrlReferrer == null ? "" : req.UrlReferrer.Host));
             }
             if (keys.Length == 0) {
                 NameValueCollection requestLis = new NameValueCollection();
@@ -37,7 +37,8 @@ namespace Phosphor.Global4 {
                 }
             }
 
-            if (dict.ContainsKey("sign") && this["sign"] != Encrypt.md5sign(this.dict, secretkey)) {
+            //带sign的请求不做来源认证，所以只要请求带了sign就验证（签名取所读取的键）
+            if (!string.IsNullOrEmpty(req["sign"]) && req["sign"] != Encrypt.md5sign(this.dict, secretkey)) {
                 throw new Exception("签名验证失败！");
             }
             if (this["action"] == "search") {//如果是搜索功能，默认设置page_param为空，采用第一页搜索
@@ -118,11 +119,11 @@ namespace Phosphor.Global4 {
         public void createhiddeninput(params string[] keys) {
             if (keys.Length > 0) {
                 foreach (string key in keys) {
-                    Phosphor.Global4.StringExtend.Write("<input type='hidden' name='" + key + "' value='" + this[key] + "' />");
+                    Phosphor.Global4.StringExtend.Write("<input type='hidden' name='" + HttpUtility.HtmlEncode(key) + "' value='" + HttpUtility.HtmlEncode(this[key]) + "' />");
                 }
             } else {
                 foreach (string key in fieldlist) {
-                    Phosphor.Global4.StringExtend.Write("<input type='hidden' name='" + key + "' value='" + this[key] + "' />");
+                    Phosphor.Global4.StringExtend.Write("<input type='hidden' name='" + HttpUtility.HtmlEncode(key) + "' value='" + HttpUtility.HtmlEncode(this[key]) + "' />");
                 }
             }
         }

@@ -21,10 +21,10 @@ namespace Phosphor.Global4 {
         }
 
         /// <summary>
-        /// 引号转真双引号(因为里边有HTML字符串)
+        /// 反斜杠转义，引号转真双引号(因为里边有HTML字符串)
         /// </summary>
         private static string Quotes(string json) {
-            return json.Replace("\"", "&#34;").Replace("','", "\",\"");
+            return json.Replace("\\", "\\\\").Replace("\"", "&#34;").Replace("','", "\",\"");
         }
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace Phosphor.Global4 {
             string dataitem = "";
             foreach (DataRow dr in drs) {
                 for (int i = 0; i < dlen; i++) {
-                    dataitem += ",\"" + dc[i].ColumnName + "\":\"" + dr[i] + "\"";
+                    dataitem += ",\"" + dc[i].ColumnName + "\":\"" + dr[i].ToString().ReplaceDoubleQuotes() + "\"";
                 }
                 json.Add("{" + dataitem.Substring(1) + "}");
                 dataitem = "";
@@ -186,7 +186,7 @@ namespace Phosphor.Global4 {
         public static string toKeyValue(Dictionary<string, object> dict) {
             string dataitem = "";
             foreach (KeyValuePair<string, object> item in dict) {
-                dataitem += ",\"" + item.Key + "\":\"" + item.Value + "\"";
+                dataitem += ",\"" + item.Key + "\":\"" + Convert.ToString(item.Value).ReplaceDoubleQuotes() + "\"";
             }
             return "{" + (dataitem.Length > 0 ? dataitem.Substring(1) : "") + "}";
         }
@@ -212,7 +212,7 @@ namespace Phosphor.Global4 {
         public static string toObject(this DataTable dt, int idx) {
             List<string> json = new List<string>();
             foreach (DataRow dr in dt.Rows) {
-                json.Add("\"" + dr[idx] + "\":[\"" + Join(remove(dr.ItemArray, idx)) + "\"]");
+                json.Add("\"" + dr[idx].ToString().ReplaceDoubleQuotes() + "\":[\"" + Join(remove(dr.ItemArray, idx)) + "\"]");
             }
             return "{" + StringExtend.Join(json) + "}";
         }
@@ -225,7 +225,7 @@ namespace Phosphor.Global4 {
             List<string> json = new List<string>();
             foreach (DataRow dr in dt.Rows) {
                 dr[value].GetType();
-                json.Add("\"" + dr[idx] + "\":\"" + dr[value] + "\"");
+                json.Add("\"" + dr[idx].ToString().ReplaceDoubleQuotes() + "\":\"" + dr[value].ToString().ReplaceDoubleQuotes() + "\"");
             }
             return "{" + StringExtend.Join(json) + "}";
         }

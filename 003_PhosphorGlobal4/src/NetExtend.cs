@@ -76,7 +76,9 @@ namespace Phosphor.Global4 {
                     sc.Send(mm);
                 }
                 onSend();
-            } catch { }
+            } catch (Exception e) {
+                throw new Exception("邮件发送失败！" + e.Message, e);
+            }
         }
 
         public virtual void onSend() {

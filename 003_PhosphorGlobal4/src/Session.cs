@@ -24,7 +24,7 @@ namespace Phosphor.Global4
         /// <returns>会话属性的值</returns>
         public static string Get(string key)
         {
-            return HttpContext.Current.Session[key].ToString();
+            return System.Convert.ToString(HttpContext.Current.Session[key]);
         }    
     }
 }

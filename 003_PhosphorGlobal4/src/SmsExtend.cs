@@ -28,19 +28,21 @@ namespace Phosphor.Global4
         /// <returns>发送结果</returns>
         public string Send()
         {
+            //参数接在网关地址后，url本身不变，可以多次发送
+            string requesturl = url;
             if (dict.Count > 0)
             {
-                url += "?";
+                requesturl += requesturl.Contains("?") ? "&" : "?";
 
                 foreach (var item in dict)
                 {
-                    url = url + Encode(item.Key) + "=" + Encode(item.Value) + "&";
+                    requesturl = requesturl + Encode(item.Key) + "=" + Encode(item.Value) + "&";
                 }
             }
 
             WebClient web = new WebClient();
 
-            return web.DownloadString(url);
+            return web.DownloadString(requesturl);
         }
 
         /// <summary>

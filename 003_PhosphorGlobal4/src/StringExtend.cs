@@ -45,10 +45,10 @@ namespace Phosphor.Global4 {
         }
 
         /// <summary>
-        /// 双引号转为&#34;
+        /// 反斜杠转义，双引号转为&#34;
         /// </summary>
         public static string ReplaceDoubleQuotes(this string matter) {
-            return matter.Replace("\"", "&#34;");
+            return matter.Replace("\\", "\\\\").Replace("\"", "&#34;");
         }
 
         /// <summary>

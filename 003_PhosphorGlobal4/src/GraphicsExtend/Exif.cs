@@ -12,6 +12,11 @@ namespace Phosphor.Global4.GraphicsExtend {
         public string Orientation = null;                 //图片方向
         public string ShotDataTime = null;                //拍摄时间
         public PropertyItem[] MetaData = null;            //数据集
+        private static readonly string[] orientations = {
+            "0th Row in top, 0th Column in Left", "0th Row in top, 0th Column in Right",
+            "0th Row in bottom, 0th Column in Right", "0th Row in bottom, 0th Column in Left",
+            "0th Row in Left, 0th Column in top", "0th Row in Right, 0th Column in top",
+            "0th Row in Right, 0th Column in bottom", "0th Row in Left, 0th Column in bottom" };
 
         public Exif(string SourceImagePath)
             : base(SourceImagePath) {
@@ -40,8 +45,9 @@ namespace Phosphor.Global4.GraphicsExtend {
                     //Image Orientation
                     //图片方向
                     case "112":
-                        // This fixed text is set whenever the tag exists, whatever its value.
-                        Orientation = "0th Row in top, 0th Column in Left";
+                        // The tag's value 1-8 tells where the 0th row and the 0th column lie.
+                        ushort value = System.BitConverter.ToUInt16(item.Value, 0);
+                        Orientation = value >= 1 && value <= 8 ? orientations[value - 1] : value.ToString();
                         break;
                     //拍摄日期
                     case "9003":

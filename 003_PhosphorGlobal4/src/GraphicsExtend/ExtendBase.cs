@@ -70,7 +70,7 @@ namespace Phosphor.Global4.GraphicsExtend {
             //获取文件后缀名
             string ExtensionName = Path.GetExtension(FilePath).ToString();
             //检测是否是图片
-            if (!Regex.IsMatch(ExtensionName, @"\.(jpg|png|bmp)"))
+            if (!Regex.IsMatch(ExtensionName, @"^\.(jpg|png|bmp)$"))
                 //抛出异常
                 throw new Exception("不支持的文件类型！");
             // The match is case-sensitive, so ".JPG" throws.
@@ -123,9 +123,12 @@ namespace Phosphor.Global4.GraphicsExtend {
                     break;
             }
             //保存图片
-            Img.Save(SavePath, format);
-            // Img is disposed after saving, so the caller must not use it afterwards.
-            Img.Dispose();
+            try {
+                Img.Save(SavePath, format);
+            } finally {
+                // Img is disposed after saving, even when saving fails, so the caller must not use it afterwards.
+                Img.Dispose();
+            }
             return SavePath;
         }
         /// <summary>
@@ -158,6 +161,7 @@ namespace Phosphor.Global4.GraphicsExtend {
         public static int GetColorValue(string FilePath, int PointX, int PointY) {
             Bitmap MyBitmap = new Bitmap(FilePath);
             Color MyColor = MyBitmap.GetPixel(PointX, PointY);
+            MyBitmap.Dispose();
             // Packs the colour as 0xRRGGBB and drops alpha. For example, R=255, G=16, B=0 gives
             // "ff1000", which is 16715776.
             return Convert.ToInt32(MyColor.R.ToString("x2") + MyColor.G.ToString("x2") + MyColor.B.ToString("x2"), 16);

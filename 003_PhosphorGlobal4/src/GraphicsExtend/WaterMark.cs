@@ -75,14 +75,15 @@ namespace Phosphor.Global4.GraphicsExtend
                         font = new Font(_fontFamily, _fontSize);
                         sizeF = graphics.MeasureString(text, font);
                     }
-                    // The text's bottom-right corner meets the image's. For example, 120x20 text
-                    // on an 800x600 image is drawn at (680, 580).
-                    graphics.DrawString(text, font, brush, (float)Width - sizeF.Width, (float)Height - sizeF.Height, StringFormat.GenericDefault);
+                    // The text's bottom-right corner meets the image's, moved by WatermarkOffset. For
+                    // example, 120x20 text on an 800x600 image is drawn at (680, 580) with no offset.
+                    graphics.DrawString(text, font, brush, (float)Width - sizeF.Width + WatermarkOffset.X, (float)Height - sizeF.Height + WatermarkOffset.Y, StringFormat.GenericDefault);
                     break;
                 case WatermarkMode.image:
                     var image2 = Image.FromFile(text);
-                    graphics.DrawImage(image2, new Rectangle(Width - image2.Width, Height - image2.Height,
+                    graphics.DrawImage(image2, new Rectangle(Width - image2.Width + WatermarkOffset.X, Height - image2.Height + WatermarkOffset.Y,
                         image2.Width, image2.Height), 0, 0, image2.Width, image2.Height, GraphicsUnit.Pixel);
+                    image2.Dispose();
                     break;
             }
             graphics.Dispose();
