@@ -73,7 +73,10 @@ namespace Phosphor.Global4 {
         public HtmlAnalyzer getElementById(params string[] id) {
             this.ElementCollection = new List<IHTMLElement>();
             foreach (string i in id) {
-                this.ElementCollection.Add((document as DispHTMLDocument).getElementById(i));
+                IHTMLElement element = (document as DispHTMLDocument).getElementById(i);
+                if (element != null) {
+                    this.ElementCollection.Add(element);
+                }
             }
             return this;
         }

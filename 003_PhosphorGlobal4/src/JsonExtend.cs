@@ -255,14 +255,14 @@ namespace Phosphor.Global4 {
         /// <param name="index"></param>
         public static string toArrayRow(DataTable dt, int index) {
             if (dt.Rows.Count <= index) {
-                return "{}";
+                return "[]";
             }
 
             string json = "";
             DataRow dr = dt.Rows[index];
             int collen = dt.Columns.Count;
             for (int j = 0; j < collen; j++) {
-                json += ",\"" + dr[j] + "\"";
+                json += ",\"" + dr[j].ToString().ReplaceDoubleQuotes() + "\"";
             }
 
             return "[" + json.Substring(1) + "]";

@@ -74,6 +74,8 @@ namespace Phosphor.Global4 {
                     sc.SendAsync(mm, null);
                 } else {
                     sc.Send(mm);
+                    sc.Dispose();
+                    mm.Dispose();
                 }
                 onSend();
             } catch (Exception e) {
@@ -85,6 +87,7 @@ namespace Phosphor.Global4 {
         }
 
         private void sc_SendCompleted(object sender, AsyncCompletedEventArgs e) {
+            ((SmtpClient)sender).Dispose();
         }
 
         #region POP3实现
@@ -92,6 +95,8 @@ namespace Phosphor.Global4 {
         public void receive() {
             TcpClient tc = new TcpClient(this.pop3host, 110);
             NetworkStream ns = tc.GetStream();
+            ns.Close();
+            tc.Close();
         }
         #endregion
     }

@@ -26,10 +26,9 @@ namespace Phosphor.Global4.GraphicsExtend {
         /// <returns></returns>
         public Effect PhotoGraphicPlate() {
             Color pixel;
-            // The loops start at 1, so row 0 and column 0 of the target are never written. For
-            // example, (200,10,50) becomes (55,245,205).
-            for (int x = 1; x < _width; x++) {
-                for (int y = 1; y < _height; y++) {
+            // Every pixel is inverted. For example, (200,10,50) becomes (55,245,205).
+            for (int x = 0; x < _width; x++) {
+                for (int y = 0; y < _height; y++) {
                     //取得此点的像素
                     pixel = _original.GetPixel(x, y);
                     //原点的颜色经转换后得到底片效果
@@ -120,9 +119,8 @@ namespace Phosphor.Global4.GraphicsExtend {
             int[] intFT = new int[9] { 1, 2, 1,
                                        2, 4, 2,
                                        1, 2, 1};
-            // The edges are skipped because the 3x3 window needs neighbours. Output goes to (x-1,
-            // y-1), so the image shifts one pixel up-left and the last two rows and columns stay
-            // unwritten.
+            // The edges are skipped because the 3x3 window needs neighbours, so the outermost rows
+            // and columns stay unwritten.
             for (int x = 1; x < Width - 1; x++) {
                 for (int y = 1; y < Height - 1; y++) {
                     //R、G、B
@@ -152,7 +150,7 @@ namespace Phosphor.Global4.GraphicsExtend {
                     g = g < 0 ? 0 : g;
                     b = b > 255 ? 255 : b;
                     b = b < 0 ? 0 : b;
-                    _target.SetPixel(x - 1, y - 1, Color.FromArgb(r, g, b));
+                    _target.SetPixel(x, y, Color.FromArgb(r, g, b));
                 }
             }
             return this;
@@ -174,7 +172,7 @@ namespace Phosphor.Global4.GraphicsExtend {
                                        -1, 9,-1,
                                        -1,-1,-1};
             // The kernel sums to 1, so flat areas keep their value and no division is needed. Same
-            // edge skip and one-pixel shift as Soften.
+            // edge skip as Soften.
             for (int x = 1; x < Width - 1; x++) {
                 for (int y = 1; y < Height - 1; y++) {
                     //颜色
@@ -197,7 +195,7 @@ namespace Phosphor.Global4.GraphicsExtend {
                     g = g < 0 ? 0 : g;
                     b = b > 255 ? 255 : b;
                     b = b < 0 ? 0 : b;
-                    _target.SetPixel(x - 1, y - 1, Color.FromArgb(r, g, b));
+                    _target.SetPixel(x, y, Color.FromArgb(r, g, b));
                 }
             }
             return this;
@@ -268,6 +266,9 @@ namespace Phosphor.Global4.GraphicsExtend {
                 }
                 MyGraphic.DrawImage(target, new Rectangle(0, 0, _width, _height));
             }
+            MyGraphic.Dispose();
+            target.Dispose();
+            bitmap.Dispose();
             return this;
         }
 
@@ -279,6 +280,7 @@ namespace Phosphor.Global4.GraphicsExtend {
         public Effect Shutters(ShuttersDirection direction) {
             Graphics g = Graphics.FromImage(_target);
             g.Clear(Color.Gray);
+            g.Dispose();
             int lW = 0, lH = 0;
             Point[] p = new Point[1];
             switch (direction) {
@@ -343,6 +345,7 @@ namespace Phosphor.Global4.GraphicsExtend {
             int mH = _original.Height / 50;
             Graphics graphic = Graphics.FromImage(_target);
             graphic.Clear(Color.Gray);
+            graphic.Dispose();
             //计算Point[]
             Point[] p = new Point[2500];
             for (int i = 0; i < 50; i++) {
@@ -397,6 +400,8 @@ namespace Phosphor.Global4.GraphicsExtend {
             }
             graphic.Clear(Color.White);
             graphic.DrawImage(bitmap, new Rectangle(0, 0, _width, _height));
+            graphic.Dispose();
+            bitmap.Dispose();
             return this;
         }
 

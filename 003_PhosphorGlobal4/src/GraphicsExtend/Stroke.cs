@@ -19,6 +19,7 @@ namespace Phosphor.Global4.GraphicsExtend
             gp.AddString(Str, new FontFamily("宋体"), Convert.ToInt32(FontStyle.Regular),
                 12f, new Point(0, 0), new StringFormat());
             var pf = gp.PathPoints;
+            gp.Dispose();
             var len = pf.Length;
             var pa = new PointF[len];
             for (var i = 0; i < len; i++)
@@ -34,12 +35,15 @@ namespace Phosphor.Global4.GraphicsExtend
             var map = new Bitmap(1, 1);
             var g = Graphics.FromImage(map);
             var f = g.MeasureString(Str, new Font("宋体", 12f));
+            g.Dispose();
+            map.Dispose();
             // Convert.ToInt32 rounds, so a measured width of 40.6 gives a 41-pixel bitmap.
             map = new Bitmap(Convert.ToInt32(f.Width), Convert.ToInt32(f.Height));
             g = Graphics.FromImage(map);
             g.DrawPath(new Pen(Color.White), np);
             g.DrawString(Str, new Font("宋体", 10f), new SolidBrush(Color.Red), 0f, 0f);
             g.Dispose();
+            np.Dispose();
             return map;
         }
     }

@@ -72,12 +72,15 @@ namespace Phosphor.Global4.GraphicsExtend
                     while (sizeF.Width > (float)_width)
                     {
                         _fontSize--;
+                        font.Dispose();
                         font = new Font(_fontFamily, _fontSize);
                         sizeF = graphics.MeasureString(text, font);
                     }
                     // The text's bottom-right corner meets the image's, moved by WatermarkOffset. For
                     // example, 120x20 text on an 800x600 image is drawn at (680, 580) with no offset.
                     graphics.DrawString(text, font, brush, (float)Width - sizeF.Width + WatermarkOffset.X, (float)Height - sizeF.Height + WatermarkOffset.Y, StringFormat.GenericDefault);
+                    font.Dispose();
+                    brush.Dispose();
                     break;
                 case WatermarkMode.image:
                     var image2 = Image.FromFile(text);
