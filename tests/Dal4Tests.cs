@@ -95,9 +95,7 @@ public class Dal4Tests
         TopHelper page = new TopHelper(db);
         page.keyvalue("curpage", curpage).keyvalue("page_param", page_param);
         page.select().get_page_desc("id", 3);
-        string ids = "";
-        foreach (DataRow dr in page.datatable.Rows) ids += dr["id"] + ",";
-        return ids + page.page_param;
+        return DataBaseHelperTests.Ids(page) + page.page_param;
     }
 
     [Fact]

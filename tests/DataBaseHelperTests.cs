@@ -70,7 +70,7 @@ public class DataBaseHelperTests
         Assert.Throws<Exception>(() => new ArticleList().select().query());
     }
 
-    private static string Ids(ArticleList page)
+    internal static string Ids(Phosphor.Dal4.SqlHelper page)
     {
         string ids = "";
         foreach (System.Data.DataRow dr in page.datatable.Rows) ids += dr["id"] + ",";

@@ -39,7 +39,7 @@ namespace Phosphor.Global4 {
         public static uint useraddress() {
             //IPv6的本机地址按127.0.0.1，映射的IPv4取其IPv4，其他IPv6地址无法转成uint，返回0
             IPAddress addr = IPAddress.Parse(HttpContext.Current.Request.UserHostAddress);
-            if (IPAddress.IsLoopback(addr)) addr = IPAddress.Loopback;
+            if (addr.Equals(IPAddress.IPv6Loopback)) addr = IPAddress.Loopback;
             return addr.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork || addr.IsIPv4MappedToIPv6 ? convert(addr.MapToIPv4().ToString()) : 0;
         }
 

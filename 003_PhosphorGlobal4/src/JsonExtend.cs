@@ -24,7 +24,7 @@ namespace Phosphor.Global4 {
         /// 反斜杠转义，引号转真双引号(因为里边有HTML字符串)
         /// </summary>
         private static string Quotes(string json) {
-            return json.Replace("\\", "\\\\").Replace("\"", "&#34;").Replace("','", "\",\"");
+            return json.ReplaceDoubleQuotes().Replace("','", "\",\"");
         }
 
         /// <summary>
