@@ -97,7 +97,7 @@ namespace Phosphor.Global4 {
         /// <summary>
         /// 通过键设置或获取键的对应值
         /// </summary>
-        /// <param name="field">HtmlHelper.dict的字段</param>
+        /// <param name="field">HttpRequestHelper.dict的字段</param>
         public string this[string field] {
             get { return base[field] != null ? base[field].ToString() : null; }
             set { base[field] = value; }
@@ -106,7 +106,7 @@ namespace Phosphor.Global4 {
         /// <summary>
         /// 通过键的索引设置或获取键的对应值
         /// </summary>
-        /// <param name="field">HtmlHelper.dict的索引</param>
+        /// <param name="field">HttpRequestHelper.dict的索引</param>
         public string this[int field] {
             get { return base[field] != null ? base[field].ToString() : null; }
             set { base[field] = value; }
