@@ -17,10 +17,8 @@ namespace Phosphor.Dal4
         {
             actiondelegate = new eventdelegate(empty_event);
             DataRow dr = Table.NewRow();
-            String field;
-            foreach (String value in fieldlist)
+            foreach (String field in fieldlist)
             {
-                field = value;
                 dr[field] = this[field];
             }
             Table.Rows.Add(dr);
@@ -39,10 +37,8 @@ namespace Phosphor.Dal4
             foreach (DataRow dr in drs)
             {
                 dr.BeginEdit();
-                String field;
-                foreach (String value in fieldlist)
+                foreach (String field in fieldlist)
                 {
-                    field = value;
                     dr[field] = this[field];
                 }
                 dr.EndEdit();
@@ -88,7 +84,6 @@ namespace Phosphor.Dal4
         public override SqlHelper query()
         {
             for_in_idx = 0;
-            datatable = new System.Data.DataTable();
             datatable = Table.Clone();
             DataRow[] drs = Table.Select(sql);
             resultcount = drs.Length;

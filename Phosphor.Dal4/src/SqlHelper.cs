@@ -94,10 +94,8 @@ namespace Phosphor.Dal4
             List<String> insertfield = new List<String>();
             List<String> insertvalue = new List<String>();
 
-            String field;
-            foreach (String value in fieldlist)
+            foreach (String field in fieldlist)
             {
-                field = value;
                 if (String.IsNullOrEmpty(System.Convert.ToString(dict[field]))) continue;
                 insertfield.Add(field);
                 insertvalue.Add(formatvalue(dict[field]));
@@ -115,10 +113,8 @@ namespace Phosphor.Dal4
             _where = false;
             List<String> updatefield = new List<String>();
 
-            String field;
-            foreach (String value in fieldlist)
+            foreach (String field in fieldlist)
             {
-                field = value;
                 if (String.IsNullOrEmpty(System.Convert.ToString(dict[field]))) continue;
 
                 updatefield.Add(field + "=" + (columnvaluelist.Contains(field) ? dict[field] : formatvalue(dict[field])));
@@ -290,11 +286,9 @@ namespace Phosphor.Dal4
         }
         public SqlHelper get_total_rows(String sql)
         {
-            Boolean bol = String.IsNullOrEmpty(sql);
-            if (bol) throw new Exception("SQL语句不能为空！");
+            if (String.IsNullOrEmpty(sql)) throw new Exception("SQL语句不能为空！");
             sql = Regex.Replace(sql, "select .+?from ", "select count(*) from ");
-            bol = sql.IndexOf("group by") > -1;
-            if (bol)
+            if (sql.IndexOf("group by") > -1)
             {
                 sql = "select count(*) FROM (" + sql + ") as temp";
             }

@@ -224,7 +224,6 @@ namespace Phosphor.Global4 {
         public static string toObject(DataTable dt, int idx,int value) {
             List<string> json = new List<string>();
             foreach (DataRow dr in dt.Rows) {
-                dr[value].GetType();
                 json.Add("\"" + dr[idx].ToString().ReplaceDoubleQuotes() + "\":\"" + dr[value].ToString().ReplaceDoubleQuotes() + "\"");
             }
             return "{" + StringExtend.Join(json) + "}";

@@ -354,13 +354,12 @@ namespace Phosphor.Global4.GraphicsExtend {
                     p[i * 50 + j].Y = j * mH;
                 }
             }
-            Bitmap target = _target;
             for (int i = 0; i < 10000; i++) {
                 Random rnd = new Random();
                 int k = rnd.Next(2500);
                 for (int x = 0; x < mW; x++) {
                     for (int y = 0; y < mH; y++) {
-                        target.SetPixel(p[k].X + x, p[k].Y + y, _original.GetPixel(p[k].X + x, p[k].Y + y));
+                        _target.SetPixel(p[k].X + x, p[k].Y + y, _original.GetPixel(p[k].X + x, p[k].Y + y));
                     }
                 }
             }
@@ -369,7 +368,7 @@ namespace Phosphor.Global4.GraphicsExtend {
             for (int i = 0; i < 2500; i++) {
                 for (int x = 0; x < mW; x++) {
                     for (int y = 0; y < mH; y++) {
-                        target.SetPixel(p[i].X + x, p[i].Y + y, _original.GetPixel(p[i].X + x, p[i].Y + y));
+                        _target.SetPixel(p[i].X + x, p[i].Y + y, _original.GetPixel(p[i].X + x, p[i].Y + y));
                     }
                 }
             }
@@ -382,7 +381,6 @@ namespace Phosphor.Global4.GraphicsExtend {
         /// <returns></returns>
         public Effect OilPainting() {
             Graphics graphic = Graphics.FromImage(_original);
-            Bitmap original = _original;
             RectangleF rect = new RectangleF(0, 0, _width, _height);
             Bitmap bitmap = _original.Clone(rect, System.Drawing.Imaging.PixelFormat.Undefined);
 

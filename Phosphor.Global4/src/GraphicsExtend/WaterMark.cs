@@ -69,7 +69,7 @@ namespace Phosphor.Global4.GraphicsExtend
                     var sizeF = graphics.MeasureString(text, font);
                     // Each pass lowers _fontSize by one and re-measures, until the text fits
                     // within _width.
-                    while (sizeF.Width > (float)_width)
+                    while (sizeF.Width > _width)
                     {
                         _fontSize--;
                         font.Dispose();
@@ -78,7 +78,7 @@ namespace Phosphor.Global4.GraphicsExtend
                     }
                     // The text's bottom-right corner meets the image's, moved by WatermarkOffset. For
                     // example, 120x20 text on an 800x600 image is drawn at (680, 580) with no offset.
-                    graphics.DrawString(text, font, brush, (float)Width - sizeF.Width + WatermarkOffset.X, (float)Height - sizeF.Height + WatermarkOffset.Y, StringFormat.GenericDefault);
+                    graphics.DrawString(text, font, brush, Width - sizeF.Width + WatermarkOffset.X, Height - sizeF.Height + WatermarkOffset.Y, StringFormat.GenericDefault);
                     font.Dispose();
                     brush.Dispose();
                     break;
