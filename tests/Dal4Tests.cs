@@ -34,7 +34,7 @@ public class Dal4Tests
     }
 
     [Fact]
-    public void D1_SqlHelper_on_SQLite_dates_column_values_and_errors()
+    public void SqlHelper_on_SQLite_dates_column_values_and_errors()
     {
         string dir = Path.Combine(Path.GetTempPath(), "dal4-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
@@ -77,7 +77,7 @@ public class Dal4Tests
     }
 
     [Fact]
-    public void D1_alterTable_adds_each_column_on_SQLite()
+    public void alterTable_adds_each_column_on_SQLite()
     {
         string dir = Path.Combine(Path.GetTempPath(), "dal4-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
@@ -99,7 +99,7 @@ public class Dal4Tests
     }
 
     [Fact]
-    public void D1_top_paging_jumps_over_pages()
+    public void top_paging_jumps_over_pages()
     {
         string db = Path.GetTempFileName();
         new TopHelper(db).submit("create table t(id integer primary key)");
@@ -110,7 +110,7 @@ public class Dal4Tests
     }
 
     [Fact]
-    public void D2_DataTableHelper_runs_the_calls_on_a_DataTable()
+    public void DataTableHelper_runs_the_calls_on_a_DataTable()
     {
         DataTableHelper helper = new DataTableHelper("memo");
         helper.Table.Columns.Add("id", typeof(int));
@@ -130,7 +130,7 @@ public class Dal4Tests
     }
 
     [Fact]
-    public void D2_DataTableHelper_deletes_the_matching_rows_and_select_clears_the_filter()
+    public void DataTableHelper_deletes_the_matching_rows_and_select_clears_the_filter()
     {
         DataTableHelper helper = new DataTableHelper("memo");
         helper.Table.Columns.Add("id", typeof(int));

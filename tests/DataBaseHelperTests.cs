@@ -25,7 +25,7 @@ public class DataBaseHelperTests
     }
 
     [Fact]
-    public void B1_createDataBase_creates_the_file_only_when_absent()
+    public void createDataBase_creates_the_file_only_when_absent()
     {
         File.Delete(dbfile);
         new UpdateConfig().createDataBase();
@@ -39,7 +39,7 @@ public class DataBaseHelperTests
     }
 
     [Fact]
-    public void B2_ArticleList_stores_reads_and_pages()
+    public void ArticleList_stores_reads_and_pages()
     {
         Articles(25);
         ArticleList articles = new ArticleList();
@@ -86,7 +86,7 @@ public class DataBaseHelperTests
     }
 
     [Fact]
-    public void B2_paging_goes_forward_jumps_and_comes_back()
+    public void paging_goes_forward_jumps_and_comes_back()
     {
         Articles(25);
         Func<ArticleList, ArticleList> desc = p => (ArticleList)p.get_page_desc("id");
@@ -109,7 +109,7 @@ public class DataBaseHelperTests
     }
 
     [Fact]
-    public void B3_ArticlePagination_rebuilds_its_table_empty()
+    public void ArticlePagination_rebuilds_its_table_empty()
     {
         ArticlePagination pages = new ArticlePagination();
         pages.createDataBase();
@@ -125,7 +125,7 @@ public class DataBaseHelperTests
     }
 
     [Fact]
-    public void B4_ArticlePlayerList_keeps_the_play_list_in_memory()
+    public void ArticlePlayerList_keeps_the_play_list_in_memory()
     {
         ArticlePlayerList list = new ArticlePlayerList();
         list.createTable();
@@ -145,7 +145,7 @@ public class DataBaseHelperTests
     }
 
     [Fact]
-    public void B5_SoftConfig_ensures_its_table_and_keeps_settings()
+    public void SoftConfig_ensures_its_table_and_keeps_settings()
     {
         new SoftConfig().createDataBase();
         SoftConfig config = new SoftConfig();
@@ -164,7 +164,7 @@ public class DataBaseHelperTests
     }
 
     [Fact]
-    public void B6_UpdateConfig_stores_items_with_values_and_summary()
+    public void UpdateConfig_stores_items_with_values_and_summary()
     {
         UpdateConfig config = new UpdateConfig();
         config.createDataBase();
