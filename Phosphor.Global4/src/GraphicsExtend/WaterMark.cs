@@ -83,10 +83,10 @@ namespace Phosphor.Global4.GraphicsExtend
                     brush.Dispose();
                     break;
                 case WatermarkMode.image:
-                    var image2 = Image.FromFile(text);
-                    graphics.DrawImage(image2, new Rectangle(Width - image2.Width + WatermarkOffset.X, Height - image2.Height + WatermarkOffset.Y,
-                        image2.Width, image2.Height), 0, 0, image2.Width, image2.Height, GraphicsUnit.Pixel);
-                    image2.Dispose();
+                    var markImage = Image.FromFile(text);
+                    graphics.DrawImage(markImage, new Rectangle(Width - markImage.Width + WatermarkOffset.X, Height - markImage.Height + WatermarkOffset.Y,
+                        markImage.Width, markImage.Height), 0, 0, markImage.Width, markImage.Height, GraphicsUnit.Pixel);
+                    markImage.Dispose();
                     break;
             }
             graphics.Dispose();
